@@ -1,0 +1,21 @@
+using System;
+
+namespace DriverFrameworkTestTool
+{
+    internal class TestItem
+    {
+        // Item of test to be executed
+        public string Name { get; set; }
+        public TestLogicDelegate Func { get; set; }
+    }
+
+    // Delegate used to invoke testMethod
+    internal delegate ResultInfo TestLogicDelegate();
+
+    internal class ItemTestResult
+    {
+        public string Name { get; set; }
+        public TestResultState Result { get; set; }
+        public string Info { get; set; }
+    }
+}

@@ -1,0 +1,463 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using MDepends.PeMetadata;
+
+namespace MDepends
+{
+    public class ReadFileAndFlags
+    {
+        public long                   Time;
+        public int                    Characteristics;
+        public int                    CorFlags;
+        public int                    Majorruntimeversion;
+        public int                    Minorruntimeversion;
+        public string                 ImageRuntimeVersion       = "";
+        public string                 AssemblyInfoVersion       = "";
+        public string                 AssemblyFileVersion       = "";
+        public string                 AssemblyKind              = "";
+        public string                 CodeType;
+        public char                   MajorLinkerVersion;
+        public char                   MinorLinkerVersion;
+        public long                   SizeOfCode;
+        public long                   SizeOfInitializedData;
+        public long                   SizeOfUninitializedData;
+        public long                   AddressOfEntryPoint;
+        public long                   BaseOfCode;
+        public long                   BaseOfData;
+        public long                   ImageBase;
+        public long                   SectionAlignment;
+        public long                   FileAlignment;
+        public short                  MajorOSVersion;
+        public short                  MinorOSVersion;
+        public short                  MajorImageVersion;
+        public short                  MinorImageVersion;
+        public short                  MajorSubsystemVersion;
+        public short                  MinorSubsystemVersion;
+        public long                   SizeOfImage;
+        public long                   SizeOfHeaders;
+        public long                   Checksum;
+        public short                  Subsystem;
+        public short                  DLLCharacteristics;
+        public long                   SizeOfStackReserve;
+        public long                   SizeOfStackCommit;
+        public long                   SizeOfHeapReserve;
+        public long                   SizeOfHeapCommit;
+        public long                   LoaderFlags;
+        public long                   NumberOfRvaAndSizes;
+        public int MachineType;
+        public string Platform { get; set; }
+        public bool IsExeFile;
+        public string Details { get; set; }
+
+        public Dictionary<string, string>      assemblyAttributes
+            = new Dictionary<string, string>();
+
+        public PeResources peResources;
+        public PeVersionInfo  PeVersionInfo;
+        public Dictionary<string, ImportTableRef> ImportTableNames = new Dictionary<string, ImportTableRef>();
+        public MetadataContent metadataContent = new MetadataContent();
+
+        private int NumberOfSections;
+        private int[] SVirtualAddress;
+        private int[] SSizeOfRawData;
+        private int[] SPointerToRawData;
+
+        public ReadFileAndFlags()
+        {
+        }
+
+        public ReadFileAndFlags(string filename)
+        {
+            FileStream fileStream = null;
+            BinaryReader binaryReader = null;
+            ImportTableNames = new Dictionary<string, ImportTableRef>();
+            try
+            {
+                fileStream = new FileStream(filename,FileMode.Open,FileAccess.Read);
+                binaryReader = new BinaryReader(fileStream);
+
+                fileStream.Seek(0x3C, SeekOrigin.Begin);//0x3C = 60
+                var PEOffset = binaryReader.ReadInt32();
+                fileStream.Seek(PEOffset, SeekOrigin.Begin);
+
+                uint PEHead = binaryReader.ReadUInt32();
+                if (PEHead != 17744)//0x0050 0x0045 0x0000 0x0000
+                {
+                    throw new System.Exception("Can't find PE header");
+                }//获取PE头+4的值，确定是否存在PE头
+
+                {
+                    MachineType = binaryReader.ReadUInt16();
+                    NumberOfSections = binaryReader.ReadUInt16();
+                    Time = binaryReader.ReadUInt32();
+                
+
+                    uint t1= binaryReader.ReadUInt32();
+                     uint t2= binaryReader.ReadUInt32();
+                var sizeOfOptionalHeader =
+                    binaryReader.ReadUInt16();
+                     Characteristics= binaryReader.ReadUInt16();
+                    IsExeFile = (Characteristics & (int)PeFlags.IMAGE_FILE_DLL ) == 0;
+
+                long optionalHeaderStart = fileStream.Position;
+                     long sectionHeaderStart = optionalHeaderStart + sizeOfOptionalHeader;
+                     int Magic = binaryReader.ReadUInt16();
+                    ushort PEType = 0;
+                    uint[] ImportDataDirectory = new uint[16];
+                     uint[] ratas = new uint[16];
+                    if (Magic == 0x10b)
+                    {
+                        PEType = Fill010b(fileStream, binaryReader);
+                    }
+                    else
+                    {
+                        PEType = Fill020b(fileStream, binaryReader);
+                    }
+
+                    fileStream.Position = PEType - 2;
+
+                    for (int i = 0; i < 15; i++)
+                    {
+                        ImportDataDirectory[i] = binaryReader.ReadUInt32();
+                        ratas[i] = binaryReader.ReadUInt32();
+                    }//algemeen info gelezen
+
+                    if (ImportDataDirectory[14] == 0)
+                    {
+                        CodeType = "Native";
+                        if (Magic==0x010b)
+                        {
+                            Platform = "x86";
+                            AssemblyKind = "Unmanaged32Bit";
+                        }
+                        else
+                        {
+                            Platform = "x64";
+                            AssemblyKind = "PE32Plus";
+                        }
+
+                    }
+                    else
+                    {
+
+                        CodeType = "Managed";
+                    }
+
+                    fileStream.Position = sectionHeaderStart;
+
+                    SVirtualAddress = new int[NumberOfSections];
+                    SSizeOfRawData = new int[NumberOfSections];
+                    SPointerToRawData = new int[NumberOfSections];
+
+                    for (int i = 0; i < NumberOfSections; i++)
+                    {
+                        binaryReader.ReadBytes(12);
+                        SVirtualAddress[i] = binaryReader.ReadInt32();
+                        SSizeOfRawData[i] = binaryReader.ReadInt32();
+                        SPointerToRawData[i] = binaryReader.ReadInt32();
+                        binaryReader.ReadBytes(16);
+                    }
+
+                    Collection<ImportName> ImportNameRef = new Collection<ImportName>();
+
+                    if (ImportDataDirectory[1] != 0)
+                    {
+                        fileStream.Position = ConvertRVA(ImportDataDirectory[1]);
+
+                        uint Importcount = ratas[1] / 20;
+
+                        for (uint id = 0; id < Importcount; id++)
+                        {
+                            binaryReader.ReadInt32(); //not used 0
+                            binaryReader.ReadInt32(); //not used 0
+                            binaryReader.ReadInt32(); //not used 0
+                            int nameRVA = binaryReader.ReadInt32();
+                            int flags = binaryReader.ReadInt32();
+                            if (nameRVA != 0)
+                            {
+                                long nameOffset = ConvertRVA(nameRVA);
+                                if (nameOffset != 0)
+                                {
+                                    ImportNameRef.Add(new ImportName() { NameOffset = nameOffset, Flags = flags });
+                                }
+                            } 
+                        }
+
+                        foreach (ImportName item2 in ImportNameRef)
+                        {
+                            fileStream.Position = item2.NameOffset;
+                            string str = ReadString(binaryReader);
+                            if (string.IsNullOrEmpty(str))
+                            {
+                                throw new System.ArgumentException("Internal reader error");
+                            }
+                            if (!ImportTableNames.ContainsKey(str))
+                            {
+                                ImportTableNames.Add(str, new ImportTableRef()
+                                { Name = str, MustBeVersion = false, Version = null });
+                            }
+
+                        }
+                    }
+
+                    if (ImportDataDirectory[2] != 0 && ratas[2] != 0)
+                    {
+                        fileStream.Position = ConvertRVA(ImportDataDirectory[2]);
+                        peResources = new PeResources(fileStream, binaryReader, this);
+                        PeVersionInfo = new PeVersionInfo(peResources);
+                        AssemblyFileVersion = PeVersionInfo.GetFileVersion();
+                        AssemblyInfoVersion = PeVersionInfo.GetProductVersion();
+                    }
+
+                    if (ImportDataDirectory[14] != 0)
+                    {
+                        string Details;
+                        fileStream.Position = ConvertRVA(ImportDataDirectory[14]);
+                        int cb = binaryReader.ReadInt32();//header size
+                        Majorruntimeversion = binaryReader.ReadInt16();
+                        Minorruntimeversion = binaryReader.ReadInt16();
+                        int MetadataRVA = binaryReader.ReadInt32();
+                        int MetadataSize = binaryReader.ReadInt32();
+                        CorFlags = binaryReader.ReadInt32();
+                        string others = "";
+                        if ((CorFlags & (int)CorFlagsEnum.COMIMAGE_FLAGS_ILONLY ) != 0 &&  !IsExeFile)
+                        {
+                            Platform = "AnyCPU";
+                        }
+                        else if ((Characteristics & (int)PeFlags.IMAGE_FILE_32BIT_MACHINE) != 0)
+                        {
+                            Platform = "x86";
+                            others = "Required32Bit";
+                        }
+                        else
+                        {
+                            Platform = "x64";
+                        }
+                        AssemblyKind = (CorFlags & (int)CorFlagsEnum.COMIMAGE_FLAGS_ILONLY) != 0 ? "ILOnly": "";
+
+                        if (Magic == 0x20b)
+                        {
+                            AssemblyKind += (AssemblyKind != "" ? ", " : "") + "PE32Plus";
+                        }
+
+                        if (others != "")
+                        {
+                            AssemblyKind += (AssemblyKind != "" ? ", " : "") + others;
+                        }
+
+                        if ((CorFlags & (int)CorFlagsEnum.COMIMAGE_FLAGS_STRONGNAMESIGNED) != 0)
+                        {
+                            AssemblyKind += ", Strongly typed";
+                        }
+                        else
+                        {
+                            AssemblyKind += ", Not strongly typed";
+                        }
+                        binaryReader.ReadInt32();
+                        binaryReader.ReadInt32();
+                        binaryReader.ReadInt32();
+                        binaryReader.ReadInt32();
+                        binaryReader.ReadInt32();
+                        binaryReader.ReadInt32();
+                        binaryReader.ReadInt32();
+                        binaryReader.ReadInt32();
+                        binaryReader.ReadInt32();
+                        binaryReader.ReadInt32();
+                        binaryReader.ReadInt32();
+                        binaryReader.ReadInt32();
+                        binaryReader.ReadInt32();
+                        if (cb > 72)
+                        {
+                            binaryReader.ReadInt32();
+                            binaryReader.ReadInt32();
+                            binaryReader.ReadInt32();
+                            binaryReader.ReadInt32();
+                            binaryReader.ReadInt32();
+                            binaryReader.ReadInt32();
+                            binaryReader.ReadInt32();
+                            binaryReader.ReadInt32();
+                            binaryReader.ReadInt32();
+                            binaryReader.ReadInt32();
+                            binaryReader.ReadInt32();
+                            binaryReader.ReadInt32();
+                            binaryReader.ReadInt32();
+                            binaryReader.ReadInt32();
+                        }
+
+                        bool is32bit = false;
+
+                        Details = "";
+                        if (Magic == 0x10b)
+                        {
+                            Details += @"Magic=PE" + "\r\n";
+                        }
+                        else if (Magic == 0x20b)
+                        {
+                            Details += @"Magic=PE+" + "\r\n";
+                        }
+                        else
+                        {
+                            Details += @"Magic=" + Magic.ToString("X") + "\r\n";
+                        }
+                        Details += @"machineType=" + MachineType.ToString() + "\r\n";
+                        Details += @"is32bit=" + is32bit.ToString() + "\r\n";
+                        Details += @"numberOfSections=" + NumberOfSections.ToString() + "\r\n";
+                        Details += @"sizeOfOptionalHeader=" + sizeOfOptionalHeader.ToString() + "\r\n";
+                        Details += @"Characteristics=" + Characteristics.ToString() + "\r\n";
+                        Details += @"corflags=" + CorFlags.ToString("X") + "\r\n";
+                        this.Details = Details;
+
+                        long metaPos = ConvertRVA(MetadataRVA);
+                        fileStream.Position = metaPos;
+                        metadataContent = new MetadataContent();
+                        metadataContent.FillMetadata(fileStream, binaryReader, MetadataSize);
+                        ImageRuntimeVersion = metadataContent.CLRversion;
+                        if (metadataContent.MetadataTables.ContainsKey(0x20))
+                        {
+                            TableAssembly assembly1 =
+                                metadataContent.MetadataTables[0x20][0] as TableAssembly;
+                            var ve = assembly1.Version;
+                            AssemblyInfoVersion = string.Format("{0}.{1}.{2}.{3}", ve[0], ve[1], ve[2], ve[3]);
+                        }
+
+                        if (metadataContent.MetadataTables.ContainsKey(0x23))
+                        {
+                            foreach (TableAssemblyRef tableAssemblyRef in metadataContent.MetadataTables[0x23])
+                            {
+                                if (!ImportTableNames.ContainsKey(tableAssemblyRef.Name))
+                                {
+                                    string v2 = string.Format("{0}.{1}.{2}.{3}", tableAssemblyRef.Version[0],
+                                        tableAssemblyRef.Version[1], tableAssemblyRef.Version[2], tableAssemblyRef.Version[3]);
+
+                                    ImportTableNames.Add(tableAssemblyRef.Name, new ImportTableRef()
+                                    {
+                                        Name = tableAssemblyRef.Name,
+                                        Version = v2,
+                                        MustBeVersion = false,
+                                    });
+                                }
+                            }
+                        }
+                    }
+                }
+                }
+                finally
+                {
+                    binaryReader?.Close();
+                    fileStream?.Close();
+                }
+        }
+
+        private ushort Fill010b(FileStream fs, BinaryReader br)
+        {
+            ushort pos = Convert.ToUInt16(Convert.ToUInt16(fs.Position) + 96);
+
+            MajorLinkerVersion = (char)br.ReadByte();
+            MinorLinkerVersion = (char)br.ReadByte();
+            SizeOfCode = br.ReadInt32();
+            SizeOfInitializedData = br.ReadInt32();
+            SizeOfUninitializedData = br.ReadInt32();
+            AddressOfEntryPoint = br.ReadInt32();
+            BaseOfCode = br.ReadInt32();
+            BaseOfData = br.ReadInt32();
+            ImageBase = br.ReadInt32();
+            SectionAlignment = br.ReadInt32();
+            FileAlignment = br.ReadInt32();
+            MajorOSVersion = br.ReadInt16();
+            MinorOSVersion = br.ReadInt16();
+            MajorImageVersion = br.ReadInt16();
+            MinorImageVersion = br.ReadInt16();
+            MajorSubsystemVersion = br.ReadInt16();
+            MinorSubsystemVersion = br.ReadInt16();
+            br.ReadInt32();
+            SizeOfImage = br.ReadInt32();
+            SizeOfHeaders = br.ReadInt32();
+            Checksum = br.ReadInt32();
+            Subsystem = br.ReadInt16();
+            DLLCharacteristics = br.ReadInt16();
+            SizeOfStackReserve = br.ReadInt32();
+            SizeOfStackCommit = br.ReadInt32();
+            SizeOfHeapReserve = br.ReadInt32();
+            SizeOfHeapCommit = br.ReadInt32();
+            LoaderFlags = br.ReadInt32();
+            NumberOfRvaAndSizes = br.ReadInt32();
+            return pos;
+        }
+
+        private ushort Fill020b(FileStream fs, BinaryReader br)
+        {
+            ushort pos = Convert.ToUInt16(Convert.ToUInt16(fs.Position) + 112);
+
+            MajorLinkerVersion = (char)br.ReadByte();
+            MinorLinkerVersion = (char)br.ReadByte();
+            SizeOfCode = br.ReadInt32();
+            SizeOfInitializedData = br.ReadInt32();
+            SizeOfUninitializedData = br.ReadInt32();
+            AddressOfEntryPoint = br.ReadInt32();
+            BaseOfCode = br.ReadInt32();
+            ImageBase = br.ReadInt64();
+            SectionAlignment = br.ReadInt32();
+            FileAlignment = br.ReadInt32();
+            MajorOSVersion = br.ReadInt16();
+            MinorOSVersion = br.ReadInt16();
+            MajorImageVersion = br.ReadInt16();
+            MinorImageVersion = br.ReadInt16();
+            MajorSubsystemVersion = br.ReadInt16();
+            MinorSubsystemVersion = br.ReadInt16();
+            br.ReadInt32();
+            SizeOfImage = br.ReadInt32();
+            SizeOfHeaders = br.ReadInt32();
+            Checksum = br.ReadInt32();
+            Subsystem = br.ReadInt16();
+            DLLCharacteristics = br.ReadInt16();
+            SizeOfStackReserve = br.ReadInt64();
+            SizeOfStackCommit = br.ReadInt64();
+            SizeOfHeapReserve = br.ReadInt64();
+            SizeOfHeapCommit = br.ReadInt64();
+            LoaderFlags = br.ReadInt32();
+            NumberOfRvaAndSizes = br.ReadInt32();
+
+            return pos;
+        }
+
+        public long ConvertRVA(long rva)
+        {
+            for (int i = 0; i < NumberOfSections; i++)
+            {
+                if ((rva >= SVirtualAddress[i]) &&
+                    (rva < SVirtualAddress[i] + SSizeOfRawData[i]))
+                {
+                    return SPointerToRawData[i] + (rva - SVirtualAddress[i]);
+                }
+            }
+
+            return 0;
+        }
+
+        private string ReadString(BinaryReader br)
+        {
+            string s = "";
+            try
+            {
+                char x;
+                do
+                {
+                    x = br.ReadChar();
+                    if (x != '\x00')
+                    {
+                        s += x.ToString();
+                    }
+                }
+                while (x != '\x00');
+            }
+            catch (Exception)
+            {
+            }
+
+            return (s);
+        }
+
+    }
+}
