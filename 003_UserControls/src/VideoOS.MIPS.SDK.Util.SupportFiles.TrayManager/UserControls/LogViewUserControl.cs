@@ -222,6 +222,7 @@ namespace VideoOS.MIPSDK.TrayManager.UI
                 logFetch.MaxBytes = maxChars;
                 logFetch.Start();
             }
+            timerDate.Start();
             ResumeLayout();
         }
 
