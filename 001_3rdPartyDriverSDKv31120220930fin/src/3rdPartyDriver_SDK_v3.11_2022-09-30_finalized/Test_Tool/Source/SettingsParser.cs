@@ -124,6 +124,7 @@ namespace DriverFrameworkTestTool
                 var variant = defOfSetting.First();
                 variant.RefCount++;
                 settings.Add(new SettingInstance { Definition = variant, InitialValue = setting.Value });
+                ValidateSettingInstance(settings.Last());
             }
 
             return settings;

@@ -9,9 +9,6 @@ namespace DriverFrameworkTestTool
         public TestLogicDelegate Func { get; set; }
     }
 
-    // Delegate used to invoke testMethod
-    internal delegate ResultInfo TestLogicDelegate();
-
     internal class ItemTestResult
     {
         public string Name { get; set; }

@@ -14,7 +14,7 @@ namespace DriverFrameworkTestTool
 {
     internal class DriverContext
     {
-        public DriverInfo DriverInfo {  get; set; }
+        public VideoOS.Platform.DriverFramework.Definitions.DriverInfo DriverInfo {  get; set; }
         public ICollection<DriverDevice> DriverDeviceList { get; set; } = new List<DriverDevice>();
         public ICollection<SettingVariant> AllSettings { get; set; }
         public ConnectionInfo ConnectionInfo { get; set; } = new ConnectionInfo();
