@@ -7,7 +7,7 @@ using VideoOS.Platform.DriverFramework.Definitions;
 using Xunit;
 using Keys = DriverFrameworkTestTool.Constants.Keys;
 
-namespace DriverFrameworkTestTool.Tests
+namespace DeveloperTools.Tests
 {
     public class DriverTestToolTests
     {

@@ -63,6 +63,27 @@ namespace DeveloperTools.Tests
             }
         }
 
+        [Fact]
+        public void ControlSwitchesToEachNewerLogFileOnTheTimer()
+        {
+            File.WriteAllText(Path.Combine(_folder, "app_1.log"), "first file\n");
+            var view = new LogViewUserControl(new LogFilename { Path = _folder, Prefix = "app_" }, 0);
+            using (var form = new Form())
+            {
+                form.Controls.Add(view);
+                form.Show();
+                Control text = view.Controls[0];
+                Assert.True(PumpUntil(() => text.Text.Contains("first file")), text.Text);
+                for (int i = 2; i <= 3; i++)
+                {
+                    string newer = Path.Combine(_folder, "app_" + i + ".log");
+                    File.WriteAllText(newer, "file " + i + "\n");
+                    File.SetLastAccessTimeUtc(newer, DateTime.UtcNow.AddMinutes(i));
+                    Assert.True(PumpUntil(() => view.CurrentFileName == newer && text.Text.Contains("file " + i)), view.CurrentFileName);
+                }
+            }
+        }
+
         private static string FetchFirst(LogFetch fetch)
         {
             string first = null;
