@@ -1,6 +1,5 @@
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using System.Runtime.InteropServices;
 using Calbevia.Build.Info;
 
 [assembly: AssemblyTitle("DriverFrameworkTestTool")]
@@ -10,5 +9,4 @@ using Calbevia.Build.Info;
 [assembly: AssemblyVersion(BuildMetadata.AssemblyVersion)]
 [assembly: AssemblyFileVersion(BuildMetadata.AssemblyFileVersion)]
 [assembly: AssemblyInformationalVersion(BuildMetadata.AssemblyInformationalVersion)]
-[assembly: ComVisible(false)]
 [assembly: InternalsVisibleTo("DeveloperTools.Tests")]
