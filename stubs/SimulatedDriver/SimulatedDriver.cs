@@ -104,25 +104,24 @@ namespace SimulatedDriver
     {
         public override HardwareDefinition FetchHardwareDefinition()
         {
-            var codec = new EnumSetupField
-            {
-                Key = "Codec",
-                DisplayName = "Codec",
-                DefaultValue = "H264",
-                EnumList = { new EnumValue { Key = "H264", DisplayName = "H264" }, new EnumValue { Key = "MJPEG", DisplayName = "MJPEG" } }
-            };
             return new HardwareDefinition
             {
                 Fields =
                 {
                     new StringSetupField { Key = "DeviceName", DisplayName = "Device name", DefaultValue = "Simulated device" },
                     new BoolSetupField { Key = "Audio", DisplayName = "Audio", DefaultValue = true },
-                    codec,
+                    new EnumSetupField
+                    {
+                        Key = "Codec",
+                        DisplayName = "Codec",
+                        DefaultValue = "H264",
+                        EnumList = { new EnumValue { Key = "H264", DisplayName = "H264" }, new EnumValue { Key = "MJPEG", DisplayName = "MJPEG" } }
+                    },
                     new NumberSetupField { Key = "FPS", DisplayName = "Frames per second", MinValue = 1, MaxValue = 30, Resolution = 1, DefaultValue = 10 },
                     new DoubleSetupField { Key = "Volume", DisplayName = "Volume", MinValue = 0, MaxValue = 1, Resolution = 0.1, DefaultValue = 0.5 },
                 },
                 HardwareSettings = { { "DeviceName", "Simulated device" }, { "Audio", "True" } },
-                Events = { new EventDefinition { ReferenceId = Guid.NewGuid(), DisplayName = "Motion started" } },
+                Events = { new EventDefinition { DisplayName = "Motion started" } },
                 Devices =
                 {
                     new CameraDeviceDefinition
@@ -157,7 +156,7 @@ namespace SimulatedDriver
                     {
                         DeviceId = SimulatedHardware.InputId,
                         DisplayName = "Input",
-                        Events = { new EventDefinition { ReferenceId = Guid.NewGuid(), DisplayName = "Input rising" } }
+                        Events = { new EventDefinition { DisplayName = "Input rising" } }
                     },
                     new MetadataDeviceDefinition
                     {

@@ -44,7 +44,6 @@ namespace VideoOS.Platform.DriverFramework.Data
     {
         Ok,
         NoData,
-        Error,
     }
 
     public class GetLiveFrameResult

@@ -40,7 +40,6 @@ namespace VideoOS.Platform.DriverFramework.Definitions
 
     public class EventDefinition
     {
-        public Guid ReferenceId { get; set; }
         public string DisplayName { get; set; }
     }
 
