@@ -74,23 +74,31 @@ namespace DeveloperTools.Tests
         }
 
         [Fact]
-        public void RunReportsPassedResultsOnTheStreamPlaybackAndSpeakerNodes()
+        public void RunReportsPassedResultsOnTheStreamPlaybackAndSpeakerNodesOnEachRun()
         {
             ViewModel model = ExamineDriver();
-            TestResultsReporter.RegisterTestResultReporter(model.TestResultReceived);
-            try
+            IEnumerable<string> Lines(TreeNode node, string path) => node.TestResults.Select(r => $"{path}: {r.TestType} {r.Name} {r.Result}")
+                .Prepend(path).Concat(node.Children.SelectMany(child => Lines(child, path + "/" + child.Title.Key)));
+            string[] RunOnce()
             {
-                DriverContext ctx = model.DriverContext;
-                ctx.ConnectionInfo.Initialize("localhost", false, 80, "user", "secret");
-                Assert.True(ctx.LoadHardware());
-                model.Roots = ModelDataParser.ParseDeviceInfo(ctx.DriverDeviceList as List<DriverDevice>);
-                ctx.TestSuite.Run();
-            }
-            finally
-            {
-                TestResultsReporter.UnregisterTestResultReporter(model.TestResultReceived);
+                TestResultsReporter.RegisterTestResultReporter(model.TestResultReceived);
+                try
+                {
+                    DriverContext ctx = model.DriverContext;
+                    ctx.ConnectionInfo.Initialize("localhost", false, 80, "user", "secret");
+                    Assert.True(ctx.LoadHardware());
+                    model.Roots = ModelDataParser.ParseDeviceInfo(ctx.DriverDeviceList as List<DriverDevice>);
+                    ctx.TestSuite.Run();
+                }
+                finally
+                {
+                    TestResultsReporter.UnregisterTestResultReporter(model.TestResultReceived);
+                }
+                return model.Roots.Roots.SelectMany(root => Lines(root, root.Title.Key)).ToArray();
             }
 
+            string[] first = RunOnce();
+            Assert.Equal(first, RunOnce());
             Assert.Empty(Errors);
             Assert.DoesNotContain(_log, e => e.Level == LogLevel.Warning);
             TreeNode Device(string type) => model.Roots.Roots.Single(node => node.Title.Key == type);

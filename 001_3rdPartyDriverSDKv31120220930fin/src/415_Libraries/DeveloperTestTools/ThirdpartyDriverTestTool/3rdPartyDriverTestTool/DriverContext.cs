@@ -71,6 +71,8 @@ namespace DriverFrameworkTestTool
 
         internal bool LoadHardware()
         {
+            DriverDeviceList.Clear();
+            TestSuite.Tests.Clear();
             try
             {
                 container = driverDefinition.Connect(
