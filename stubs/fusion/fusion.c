@@ -2,7 +2,8 @@
  * Stand-in for Windows' fusion.dll, for MDepends on Linux (built as libfusion.so beside MDepends.exe).
  * CreateAssemblyCache hands out an IAssemblyCache whose QueryAssemblyInfo looks an assembly up in
  * Mono's global assembly cache: GAC/NAME/VERSION__TOKEN/NAME.dll, where GAC is the folder that the
- * environment variable MDEPENDS_GAC names, else /usr/lib/mono/gac.
+ * environment variable MDEPENDS_GAC names, else /usr/lib/mono/gac. Mono keeps mscorlib outside its GAC,
+ * in the folder 4.5 beside it, so mscorlib is answered from there when the GAC has none.
  * Only the two calls that MDepends makes are there; the other slots of the vtable answer E_NOTIMPL.
  */
 #include <dirent.h>
@@ -93,16 +94,22 @@ static void Attribute(const char *displayName, const char *key, char *value, siz
     value[length] = 0;
 }
 
+/* The GAC folder: MDEPENDS_GAC, else Mono's. */
+static const char *GacFolder(void)
+{
+    const char *gac = getenv("MDEPENDS_GAC");
+    return gac != NULL && gac[0] != 0 ? gac : "/usr/lib/mono/gac";
+}
+
 /* Finds GAC/NAME/VERSION__TOKEN/NAME.dll (any version when none is asked for); 1 when found. */
 static int FindInGac(const char *name, const char *version, char *path, size_t size)
 {
-    const char *gac = getenv("MDEPENDS_GAC");
     char folder[1024];
     struct dirent *entry;
     struct stat info;
     int found = 0;
     DIR *dir;
-    snprintf(folder, sizeof folder, "%s/%s", gac != NULL && gac[0] != 0 ? gac : "/usr/lib/mono/gac", name);
+    snprintf(folder, sizeof folder, "%s/%s", GacFolder(), name);
     dir = opendir(folder);
     if (dir == NULL)
     {
@@ -123,6 +130,26 @@ static int FindInGac(const char *name, const char *version, char *path, size_t s
     return found;
 }
 
+/* Finds GAC/../4.5/mscorlib.dll when NAME is mscorlib; 1 when found. */
+static int FindMscorlib(const char *name, char *path, size_t size)
+{
+    char beside[1024];
+    char *found;
+    if (strcmp(name, "mscorlib") != 0)
+    {
+        return 0;
+    }
+    snprintf(beside, sizeof beside, "%s/../4.5/mscorlib.dll", GacFolder());
+    found = realpath(beside, NULL);
+    if (found == NULL)
+    {
+        return 0;
+    }
+    snprintf(path, size, "%s", found);
+    free(found);
+    return 1;
+}
+
 static HRESULT QueryAssemblyInfo(AssemblyCache *self, uint32_t flags, const WCHAR *displayName, ASSEMBLY_INFO *info)
 {
     char name[512], version[64], path[2048];
@@ -140,7 +167,7 @@ static HRESULT QueryAssemblyInfo(AssemblyCache *self, uint32_t flags, const WCHA
     name[i] = 0;
     Attribute(name, "Version=", version, sizeof version);
     name[strcspn(name, ", ")] = 0;
-    if (!FindInGac(name, version, path, sizeof path))
+    if (!FindInGac(name, version, path, sizeof path) && !FindMscorlib(name, path, sizeof path))
     {
         return HRESULT_FILE_NOT_FOUND;
     }

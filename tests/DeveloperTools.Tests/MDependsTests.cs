@@ -120,6 +120,8 @@ namespace DeveloperTools.Tests
                 Assert.Equal("Found in " + _assemblies.Folder, Tip("Lib"));
                 Assert.Equal("Found in " + Path.Combine(_assemblies.Folder, "sub") + ", redirected from 1.0.0.0 to 2.0.0.0", Tip("Redirected"));
                 Assert.True(Tip("System").StartsWith("Found in the GAC: "), Tip("System"));
+                Assert.Equal("Found in the GAC: /usr/lib/mono/4.5/mscorlib.dll", Tip("mscorlib"));
+                Assert.NotEqual(System.Drawing.Color.Red, Child("mscorlib").ForeColor);
                 Assert.StartsWith("Not found", Tip("Missing"));
                 Assert.Equal(System.Drawing.Color.Red, Child("Missing").ForeColor);
 
