@@ -81,24 +81,24 @@ namespace DeveloperTools.Tests
                 .Prepend(path).Concat(node.Children.SelectMany(child => Lines(child, path + "/" + child.Title.Key)));
             string[] RunOnce()
             {
-                TestResultsReporter.RegisterTestResultReporter(model.TestResultReceived);
-                try
-                {
-                    DriverContext ctx = model.DriverContext;
-                    ctx.ConnectionInfo.Initialize("localhost", false, 80, "user", "secret");
-                    Assert.True(ctx.LoadHardware());
-                    model.Roots = ModelDataParser.ParseDeviceInfo(ctx.DriverDeviceList as List<DriverDevice>);
-                    ctx.TestSuite.Run();
-                }
-                finally
-                {
-                    TestResultsReporter.UnregisterTestResultReporter(model.TestResultReceived);
-                }
+                DriverContext ctx = model.DriverContext;
+                ctx.ConnectionInfo.Initialize("localhost", false, 80, "user", "secret");
+                Assert.True(ctx.LoadHardware());
+                model.Roots = ModelDataParser.ParseDeviceInfo(ctx.DriverDeviceList as List<DriverDevice>);
+                ctx.TestSuite.Run();
                 return model.Roots.Roots.SelectMany(root => Lines(root, root.Title.Key)).ToArray();
             }
 
-            string[] first = RunOnce();
-            Assert.Equal(first, RunOnce());
+            TestResultsReporter.RegisterTestResultReporter(model.TestResultReceived);
+            try
+            {
+                Assert.Equal(RunOnce(), RunOnce());
+            }
+            finally
+            {
+                TestResultsReporter.UnregisterTestResultReporter(model.TestResultReceived);
+            }
+
             Assert.Empty(Errors);
             Assert.DoesNotContain(_log, e => e.Level == LogLevel.Warning);
             TreeNode Device(string type) => model.Roots.Roots.Single(node => node.Title.Key == type);
