@@ -124,10 +124,10 @@ namespace DriverFrameworkTestTool
                         TreeNode presetSupport = new TreeNode();
                         presetSupport.Title = new TitleData() { Key = Constants.Keys.Presets };
                         presetSupport.Attributes.Add(CreateAttribute(Constants.Keys.LoadFromDevice, device.PtzSupport.PresetSupport.LoadFromDeviceSupport.ToString()));
-                        presetSupport.Attributes.Add(CreateAttribute(Constants.Keys.SetPreset, device.PtzSupport.PresetSupport.LoadFromDeviceSupport.ToString()));
-                        presetSupport.Attributes.Add(CreateAttribute(Constants.Keys.Speed, device.PtzSupport.PresetSupport.LoadFromDeviceSupport.ToString()));
-                        presetSupport.Attributes.Add(CreateAttribute(Constants.Keys.QueryAbsolutePosition, device.PtzSupport.PresetSupport.LoadFromDeviceSupport.ToString()));
-                        presetSupport.Attributes.Add(CreateAttribute(Constants.Keys.AbsoluteSpeed, device.PtzSupport.PresetSupport.LoadFromDeviceSupport.ToString()));
+                        presetSupport.Attributes.Add(CreateAttribute(Constants.Keys.SetPreset, device.PtzSupport.PresetSupport.SetPresetSupport.ToString()));
+                        presetSupport.Attributes.Add(CreateAttribute(Constants.Keys.Speed, device.PtzSupport.PresetSupport.SpeedSupport.ToString()));
+                        presetSupport.Attributes.Add(CreateAttribute(Constants.Keys.QueryAbsolutePosition, device.PtzSupport.PresetSupport.QueryAbsolutePositionSupport.ToString()));
+                        presetSupport.Attributes.Add(CreateAttribute(Constants.Keys.AbsoluteSpeed, device.PtzSupport.PresetSupport.AbsoluteSpeedSupport.ToString()));
                         root.Children.Add(presetSupport);
                     }
 
@@ -214,7 +214,8 @@ namespace DriverFrameworkTestTool
             {
                 sb.Append(value + ", ");
             }
-            sb.Remove(sb.Length - 2, 1);
+            if (sb.Length > 0)
+                sb.Remove(sb.Length - 2, 2);
             return new AttributeData() { Key = name, Value = sb.ToString() };
         }
 

@@ -138,7 +138,7 @@ namespace SimulatedDriver
                         },
                         Ptz = new PtzDefinition
                         {
-                            Capabilities = PtzCapabilities.Center | PtzCapabilities.Home | PtzCapabilities.PresetsFromDevice,
+                            Capabilities = PtzCapabilities.Center | PtzCapabilities.Home | PtzCapabilities.PresetsFromDevice | PtzCapabilities.SetPreset | PtzCapabilities.QueryAbsolutePosition,
                             Pan = PtzMoveCapabilities.Absolute | PtzMoveCapabilities.Relative | PtzMoveCapabilities.Start | PtzMoveCapabilities.Stop,
                             Tilt = PtzMoveCapabilities.Absolute | PtzMoveCapabilities.Relative | PtzMoveCapabilities.Start | PtzMoveCapabilities.Stop,
                             Zoom = PtzMoveCapabilities.Absolute | PtzMoveCapabilities.Relative

@@ -120,6 +120,10 @@ namespace VideoOS.Platform.DriverFramework.Definitions
         Home = 4,
         Rectangle = 8,
         PresetsFromDevice = 16,
+        SetPreset = 32,
+        PresetSpeed = 64,
+        QueryAbsolutePosition = 128,
+        PresetAbsoluteSpeed = 256,
     }
 
     [Flags]

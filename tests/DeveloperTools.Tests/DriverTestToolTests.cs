@@ -113,7 +113,9 @@ namespace DeveloperTools.Tests
             AllPassed(Stream("Metadata"), "Streaming", "CreateStream", "GetLiveFrame", "DestroyStream");
             AllPassed(Device("Camera"), "Playback", "Create", "GetSequences", "MoveTo", "Navigate", "ReadData", "Destroy");
             AllPassed(Device("Speaker"), "Speaker", "CreateSpeakerStream", "SendFrame", "Destroy");
-            Assert.Contains(Device("Camera").Children, node => node.Title.Key == Keys.PTZ);
+            TreeNode presets = Device("Camera").Children.Single(node => node.Title.Key == Keys.PTZ).Children.Single(node => node.Title.Key == Keys.Presets);
+            Assert.Equal(new[] { "Load from Device True", "Set preset True", "Speed False", "Query Absolute Position True", "Absolute Speed False" },
+                presets.Attributes.Select(a => a.Key + " " + a.Value));
             Assert.Contains(Device("Input").Attributes, a => a.Key == "Events" && a.Value.Contains("Input rising"));
 
             model.CollapseAllCommand.Execute(null);

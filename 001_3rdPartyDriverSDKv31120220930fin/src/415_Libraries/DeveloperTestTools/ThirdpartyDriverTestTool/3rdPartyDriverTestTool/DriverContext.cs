@@ -121,7 +121,7 @@ namespace DriverFrameworkTestTool
             doc.XmlResolver = null;
             doc.Load(fileName);
             XmlNode xmlNode = doc.SelectSingleNode("plugin/file/@name");
-            if (xmlNode.Value?.Length > 0)
+            if (xmlNode?.Value?.Length > 0)
                 return Path.Combine(Path.GetDirectoryName(fileName), xmlNode.Value);
 
             throw new Exception($"Driver dll name not defined in .def file \"{fileName}\"");

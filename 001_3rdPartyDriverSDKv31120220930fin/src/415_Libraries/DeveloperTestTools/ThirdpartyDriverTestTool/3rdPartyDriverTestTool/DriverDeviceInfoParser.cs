@@ -73,7 +73,14 @@ namespace DriverFrameworkTestTool
                 PanSupport = ParsePtzMove(ptz.Pan),
                 TiltSupport = ParsePtzMove(ptz.Tilt),
                 ZoomSupport = ParsePtzMove(ptz.Zoom),
-                PresetSupport = new PtzPresetSupport { LoadFromDeviceSupport = ptz.Capabilities.HasFlag(PtzCapabilities.PresetsFromDevice) }
+                PresetSupport = new PtzPresetSupport
+                {
+                    LoadFromDeviceSupport = ptz.Capabilities.HasFlag(PtzCapabilities.PresetsFromDevice),
+                    SetPresetSupport = ptz.Capabilities.HasFlag(PtzCapabilities.SetPreset),
+                    SpeedSupport = ptz.Capabilities.HasFlag(PtzCapabilities.PresetSpeed),
+                    QueryAbsolutePositionSupport = ptz.Capabilities.HasFlag(PtzCapabilities.QueryAbsolutePosition),
+                    AbsoluteSpeedSupport = ptz.Capabilities.HasFlag(PtzCapabilities.PresetAbsoluteSpeed)
+                }
             };
         }
 

@@ -25,5 +25,9 @@ namespace DriverFrameworkTestTool
     internal class PtzPresetSupport
     {
         public bool LoadFromDeviceSupport { get; set; }
+        public bool SetPresetSupport { get; set; }
+        public bool SpeedSupport { get; set; }
+        public bool QueryAbsolutePositionSupport { get; set; }
+        public bool AbsoluteSpeedSupport { get; set; }
     }
 }
