@@ -39,7 +39,7 @@ namespace DeveloperTools.Tests
                 <codeBase version=""2.0.0.0"" href=""sub/Redirected.dll"" /></dependentAssembly></assemblyBinding></runtime></configuration>");
         }
 
-        private static void Compile(string output, string source, string options = "", params string[] references)
+        internal static void Compile(string output, string source, string options = "", params string[] references)
         {
             var parameters = new CompilerParameters(references, output) { GenerateExecutable = output.EndsWith(".exe"), CompilerOptions = options };
             CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromSource(parameters, source);
@@ -76,6 +76,15 @@ namespace DeveloperTools.Tests
             Assert.Equal("1.0.0.0", app.ImportTableNames["Redirected"].Version);
             Assert.Equal("4.0.0.0", app.ImportTableNames["System"].Version);
             Assert.Null(app.ImportTableNames["mscoree.dll"].Version);
+            Assert.Contains("is32bit=True", app.Details);
+
+            string anyCpuApp = Path.Combine(_assemblies.Folder, "AnyCpuApp.exe"), lib64 = Path.Combine(_assemblies.Folder, "Lib64.dll");
+            AssemblyFolder.Compile(anyCpuApp, "class Program { static void Main() { } }", "/platform:anycpu");
+            AssemblyFolder.Compile(lib64, "public class Lib64Class { }", "/platform:x64");
+            var anyCpu = new ReadFileAndFlags(anyCpuApp);
+            Assert.Equal("AnyCPU", anyCpu.Platform);
+            Assert.Contains("is32bit=False", anyCpu.Details);
+            Assert.Equal("x64", new ReadFileAndFlags(lib64).Platform);
         }
 
         [Fact]

@@ -82,11 +82,13 @@ namespace MDepends
                     string value = "";
                     key   = xmlNode2.Attributes["version"].Value;
                     value = xmlNode2.Attributes["href"].Value;
-                    bindingInfo.CodeBases.Add(key, value);
+                    if (!bindingInfo.CodeBases.ContainsKey(key))
+                        bindingInfo.CodeBases.Add(key, value);
                 }
             }
 
-            this.Bindings.Add(bindingInfo.Name, bindingInfo);
+            if (bindingInfo.Name != null && !this.Bindings.ContainsKey(bindingInfo.Name))
+                this.Bindings.Add(bindingInfo.Name, bindingInfo);
         }
 
         public bool IsRedirectedWithFilename(string nameWithoutExt, string nameWithExt, string askVersion, out string newVersion, out string newFileName)

@@ -15,6 +15,7 @@ namespace MDepends
     public enum CorFlagsEnum
     {
         COMIMAGE_FLAGS_ILONLY           = 0x00000001,
+        COMIMAGE_FLAGS_32BITREQUIRED    = 0x00000002,
         COMIMAGE_FLAGS_STRONGNAMESIGNED = 0x00000008,
     }
 }

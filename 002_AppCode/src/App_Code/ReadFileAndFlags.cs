@@ -222,7 +222,7 @@ namespace MDepends
                         int MetadataSize = binaryReader.ReadInt32();
                         CorFlags = binaryReader.ReadInt32();
                         string others = "";
-                        if ((CorFlags & (int)CorFlagsEnum.COMIMAGE_FLAGS_ILONLY ) != 0 &&  !IsExeFile)
+                        if ((CorFlags & (int)CorFlagsEnum.COMIMAGE_FLAGS_ILONLY ) != 0 && (CorFlags & (int)CorFlagsEnum.COMIMAGE_FLAGS_32BITREQUIRED) == 0 && Magic == 0x10b)
                         {
                             Platform = "AnyCPU";
                         }
@@ -286,7 +286,7 @@ namespace MDepends
                             binaryReader.ReadInt32();
                         }
 
-                        bool is32bit = false;
+                        bool is32bit = (CorFlags & (int)CorFlagsEnum.COMIMAGE_FLAGS_32BITREQUIRED) != 0;
 
                         Details = "";
                         if (Magic == 0x10b)

@@ -34,7 +34,8 @@ namespace MDepends.PeMetadata
                         {
                             foreach (var sub3 in subDirectorie2.Resources)
                             {
-                                return sub3.Content;
+                                if (langId == 0 || sub3.NameId == langId)
+                                    return sub3.Content;
                             }
                         }
                     }
