@@ -186,6 +186,8 @@ namespace VideoOS.MIPSDK.TrayManager.UI
                 }
                 catch (Exception)
                 {
+                    LogFileDate = ""; //try again on the next tick
+                    timerDate.Start();
                 }
             }
             else if (!VideoOS.MIPSDK.TrayManager.Config.LocalConfig.AllLogFiles)
