@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace MDepends
 {
     /// <summary>
-    ///     The fusion IAssemblyCache interface, as far as GacGeLak calls it.
+    ///     The fusion IAssemblyCache interface, as far as GacLookup calls it.
     /// </summary>
     [ComImport]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]

@@ -11,32 +11,31 @@ namespace MDepends
         internal static extern Int32 CreateAssemblyCache(out IAssemblyCache ppAsmCache, Int32 reserved);
 
     }
-    class GacGeLak
+    class GacLookup
     {
         static IAssemblyCache assemblyCache;
         public static string QueryAssemblyInfo(string assemblyName, string fileVersion, string platform, ref string path)
         {
-            ASSEMBLY_INFO assemblyInfo2 = new ASSEMBLY_INFO();
-            assemblyInfo2.cchBuf = 512;
-            assemblyInfo2.currentAssemblyPath = new string('\0', assemblyInfo2.cchBuf);
+            ASSEMBLY_INFO assemblyInfo = new ASSEMBLY_INFO();
+            assemblyInfo.cchBuf = 512;
+            assemblyInfo.currentAssemblyPath = new string('\0', assemblyInfo.cchBuf);
 
             int hr = 0;
             if (assemblyCache == null)
             {
                 hr = GacApi.CreateAssemblyCache(out assemblyCache, 0);
             }
-            var tt = assemblyName.Contains("System.Data");
-            string platform2 = platform;
+            string processorArchitecture = platform;
             if (platform == "x64")
             {
-                platform2 = "Amd64";
+                processorArchitecture = "Amd64";
             }
             if ((hr == 0) && (assemblyCache != null))
             {
 #pragma warning disable CA1308 // Normalize strings to uppercase
-                var key1 = assemblyName + ", Version=" + fileVersion + ", processorArchitecture=" + platform2;
+                var key1 = assemblyName + ", Version=" + fileVersion + ", processorArchitecture=" + processorArchitecture;
                 var key2 = assemblyName + ", Version=" + fileVersion + ", processorArchitecture=MSIL";
-                var key3 = assemblyName + ", processorArchitecture=" + platform2;
+                var key3 = assemblyName + ", processorArchitecture=" + processorArchitecture;
                 var key4 = assemblyName + ", processorArchitecture=MSIL";
                 var key5 = assemblyName;
 
@@ -50,12 +49,12 @@ namespace MDepends
 
                 foreach (var v in keyList)
                 {
-                    assemblyInfo2.currentAssemblyPath = new string('\0', assemblyInfo2.cchBuf);
-                    hr = assemblyCache.QueryAssemblyInfo(1, v, ref assemblyInfo2);
+                    assemblyInfo.currentAssemblyPath = new string('\0', assemblyInfo.cchBuf);
+                    hr = assemblyCache.QueryAssemblyInfo(1, v, ref assemblyInfo);
                     if (hr == 0)
                     {
-                        path = assemblyInfo2.currentAssemblyPath;
-                        return assemblyInfo2.currentAssemblyPath;
+                        path = assemblyInfo.currentAssemblyPath;
+                        return assemblyInfo.currentAssemblyPath;
                     }
                 }
                 return null;

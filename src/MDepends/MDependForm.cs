@@ -159,7 +159,7 @@ namespace MDepends
                 string path = null;
                 try
                 {
-                    GacGeLak.QueryAssemblyInfo(reference.Name, version, user.Platform, ref path);
+                    GacLookup.QueryAssemblyInfo(reference.Name, version, user.Platform, ref path);
                 }
                 catch (Exception exception)
                 {
