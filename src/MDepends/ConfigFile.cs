@@ -51,39 +51,37 @@ namespace MDepends
         private void ReadBinding(XmlNode node)
         {
             BindingInfo bindingInfo = new  BindingInfo();
-            foreach (XmlNode xmlNode2 in node.ChildNodes)
+            foreach (XmlNode childNode in node.ChildNodes)
             {
-                if (xmlNode2.Name == "assemblyIdentity")
+                if (childNode.Name == "assemblyIdentity")
                 {
-                    bindingInfo.Name = xmlNode2.Attributes["name"].Value;
+                    bindingInfo.Name = childNode.Attributes["name"].Value;
                 }
-                else if (xmlNode2.Name == "bindingRedirect")
+                else if (childNode.Name == "bindingRedirect")
                 {
-                    string first           = "";
-                    string key             = "";
-                    var    newVersion      = xmlNode2.Attributes["newVersion"].Value;
-                    var    oldVersionRange = xmlNode2.Attributes["oldVersion"].Value.Split(new char[1] {'-'});
+                    string oldMin;
+                    string oldMax;
+                    var    newVersion      = childNode.Attributes["newVersion"].Value;
+                    var    oldVersionRange = childNode.Attributes["oldVersion"].Value.Split('-');
                     if (oldVersionRange.Length == 1)
                     {
-                        key = first = oldVersionRange[0];
+                        oldMax = oldMin = oldVersionRange[0];
                     }
                     else
                     {
-                        first = oldVersionRange[0];
-                        key   = oldVersionRange[1];
+                        oldMin = oldVersionRange[0];
+                        oldMax = oldVersionRange[1];
                     }
 
-                    bindingInfo.BindingRedirects.Add(new BindingRedirect(first, key, newVersion));
+                    bindingInfo.BindingRedirects.Add(new BindingRedirect(oldMin, oldMax, newVersion));
                 }
 
-                if (xmlNode2.Name == "codeBase")
+                if (childNode.Name == "codeBase")
                 {
-                    string key   = "";
-                    string value = "";
-                    key   = xmlNode2.Attributes["version"].Value;
-                    value = xmlNode2.Attributes["href"].Value;
-                    if (!bindingInfo.CodeBases.ContainsKey(key))
-                        bindingInfo.CodeBases.Add(key, value);
+                    string version = childNode.Attributes["version"].Value;
+                    string href    = childNode.Attributes["href"].Value;
+                    if (!bindingInfo.CodeBases.ContainsKey(version))
+                        bindingInfo.CodeBases.Add(version, href);
                 }
             }
 

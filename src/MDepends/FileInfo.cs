@@ -93,7 +93,7 @@ namespace MDepends
         {
             get
             {
-                return nativeInfo.CodeType == "Native" ? true : false;
+                return nativeInfo.CodeType == "Native";
             }
         }
         public string CodeType
@@ -142,7 +142,7 @@ namespace MDepends
         {
             get
             {
-                return (nativeInfo.CorFlags & 8) == 8;
+                return (nativeInfo.CorFlags & (int)CorFlagsEnum.COMIMAGE_FLAGS_STRONGNAMESIGNED) != 0;
             }
         }
         public Dictionary<string, string> AssemblyAttributes
@@ -168,11 +168,11 @@ namespace MDepends
             }
             else
             {
-                var zz = new Usages();
-                zz.FileInfo = fileInfo;
-                zz.AskedVersion = askedVersion;
-                zz.Count = 1;
-                UsedBy.Add(fileInfo.FileNameShort, zz);
+                var usages = new Usages();
+                usages.FileInfo = fileInfo;
+                usages.AskedVersion = askedVersion;
+                usages.Count = 1;
+                UsedBy.Add(fileInfo.FileNameShort, usages);
             }
         }
         public string FileNameShort
