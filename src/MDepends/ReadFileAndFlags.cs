@@ -11,8 +11,8 @@ namespace MDepends
         public long                   Time;
         public int                    Characteristics;
         public int                    CorFlags;
-        public int                    Majorruntimeversion;
-        public int                    Minorruntimeversion;
+        public int                    MajorRuntimeVersion;
+        public int                    MinorRuntimeVersion;
         public string                 ImageRuntimeVersion       = "";
         public string                 AssemblyInfoVersion       = "";
         public string                 AssemblyFileVersion       = "";
@@ -60,9 +60,9 @@ namespace MDepends
         public MetadataContent metadataContent = new MetadataContent();
 
         private int NumberOfSections;
-        private int[] SVirtualAddress;
-        private int[] SSizeOfRawData;
-        private int[] SPointerToRawData;
+        private int[] SectionVirtualAddress;
+        private int[] SectionSizeOfRawData;
+        private int[] SectionPointerToRawData;
 
         public ReadFileAndFlags()
         {
@@ -94,8 +94,8 @@ namespace MDepends
                     Time = binaryReader.ReadUInt32();
                 
 
-                    uint t1= binaryReader.ReadUInt32();
-                     uint t2= binaryReader.ReadUInt32();
+                    binaryReader.ReadUInt32();
+                    binaryReader.ReadUInt32();
                 var sizeOfOptionalHeader =
                     binaryReader.ReadUInt16();
                      Characteristics= binaryReader.ReadUInt16();
@@ -105,8 +105,8 @@ namespace MDepends
                      long sectionHeaderStart = optionalHeaderStart + sizeOfOptionalHeader;
                      int Magic = binaryReader.ReadUInt16();
                     ushort PEType = 0;
-                    uint[] ImportDataDirectory = new uint[16];
-                     uint[] ratas = new uint[16];
+                    uint[] DataDirectoryRva = new uint[16];
+                     uint[] DataDirectorySize = new uint[16];
                     if (Magic == 0x10b)
                     {
                         PEType = Fill010b(fileStream, binaryReader);
@@ -120,11 +120,11 @@ namespace MDepends
 
                     for (int i = 0; i < 15; i++)
                     {
-                        ImportDataDirectory[i] = binaryReader.ReadUInt32();
-                        ratas[i] = binaryReader.ReadUInt32();
+                        DataDirectoryRva[i] = binaryReader.ReadUInt32();
+                        DataDirectorySize[i] = binaryReader.ReadUInt32();
                     }//algemeen info gelezen
 
-                    if (ImportDataDirectory[14] == 0)
+                    if (DataDirectoryRva[14] == 0)
                     {
                         CodeType = "Native";
                         if (Magic==0x010b)
@@ -147,28 +147,28 @@ namespace MDepends
 
                     fileStream.Position = sectionHeaderStart;
 
-                    SVirtualAddress = new int[NumberOfSections];
-                    SSizeOfRawData = new int[NumberOfSections];
-                    SPointerToRawData = new int[NumberOfSections];
+                    SectionVirtualAddress = new int[NumberOfSections];
+                    SectionSizeOfRawData = new int[NumberOfSections];
+                    SectionPointerToRawData = new int[NumberOfSections];
 
                     for (int i = 0; i < NumberOfSections; i++)
                     {
                         binaryReader.ReadBytes(12);
-                        SVirtualAddress[i] = binaryReader.ReadInt32();
-                        SSizeOfRawData[i] = binaryReader.ReadInt32();
-                        SPointerToRawData[i] = binaryReader.ReadInt32();
+                        SectionVirtualAddress[i] = binaryReader.ReadInt32();
+                        SectionSizeOfRawData[i] = binaryReader.ReadInt32();
+                        SectionPointerToRawData[i] = binaryReader.ReadInt32();
                         binaryReader.ReadBytes(16);
                     }
 
                     Collection<ImportName> ImportNameRef = new Collection<ImportName>();
 
-                    if (ImportDataDirectory[1] != 0)
+                    if (DataDirectoryRva[1] != 0)
                     {
-                        fileStream.Position = ConvertRVA(ImportDataDirectory[1]);
+                        fileStream.Position = ConvertRVA(DataDirectoryRva[1]);
 
-                        uint Importcount = ratas[1] / 20;
+                        uint ImportCount = DataDirectorySize[1] / 20;
 
-                        for (uint id = 0; id < Importcount; id++)
+                        for (uint id = 0; id < ImportCount; id++)
                         {
                             binaryReader.ReadInt32(); //not used 0
                             binaryReader.ReadInt32(); //not used 0
@@ -185,9 +185,9 @@ namespace MDepends
                             } 
                         }
 
-                        foreach (ImportName item2 in ImportNameRef)
+                        foreach (ImportName importName in ImportNameRef)
                         {
-                            fileStream.Position = item2.NameOffset;
+                            fileStream.Position = importName.NameOffset;
                             string str = ReadString(binaryReader);
                             if (string.IsNullOrEmpty(str))
                             {
@@ -202,22 +202,21 @@ namespace MDepends
                         }
                     }
 
-                    if (ImportDataDirectory[2] != 0 && ratas[2] != 0)
+                    if (DataDirectoryRva[2] != 0 && DataDirectorySize[2] != 0)
                     {
-                        fileStream.Position = ConvertRVA(ImportDataDirectory[2]);
+                        fileStream.Position = ConvertRVA(DataDirectoryRva[2]);
                         peResources = new PeResources(fileStream, binaryReader, this);
                         PeVersionInfo = new PeVersionInfo(peResources);
                         AssemblyFileVersion = PeVersionInfo.GetFileVersion();
                         AssemblyInfoVersion = PeVersionInfo.GetProductVersion();
                     }
 
-                    if (ImportDataDirectory[14] != 0)
+                    if (DataDirectoryRva[14] != 0)
                     {
-                        string Details;
-                        fileStream.Position = ConvertRVA(ImportDataDirectory[14]);
+                        fileStream.Position = ConvertRVA(DataDirectoryRva[14]);
                         int cb = binaryReader.ReadInt32();//header size
-                        Majorruntimeversion = binaryReader.ReadInt16();
-                        Minorruntimeversion = binaryReader.ReadInt16();
+                        MajorRuntimeVersion = binaryReader.ReadInt16();
+                        MinorRuntimeVersion = binaryReader.ReadInt16();
                         int MetadataRVA = binaryReader.ReadInt32();
                         int MetadataSize = binaryReader.ReadInt32();
                         CorFlags = binaryReader.ReadInt32();
@@ -307,34 +306,32 @@ namespace MDepends
                         Details += @"sizeOfOptionalHeader=" + sizeOfOptionalHeader.ToString() + "\r\n";
                         Details += @"Characteristics=" + Characteristics.ToString() + "\r\n";
                         Details += @"corflags=" + CorFlags.ToString("X") + "\r\n";
-                        this.Details = Details;
 
-                        long metaPos = ConvertRVA(MetadataRVA);
-                        fileStream.Position = metaPos;
+                        fileStream.Position = ConvertRVA(MetadataRVA);
                         metadataContent = new MetadataContent();
                         metadataContent.FillMetadata(fileStream, binaryReader, MetadataSize);
                         ImageRuntimeVersion = metadataContent.CLRversion;
-                        if (metadataContent.MetadataTables.ContainsKey(0x20))
+                        if (metadataContent.MetadataTables.ContainsKey(TableBase.Assembly))
                         {
-                            TableAssembly assembly1 =
-                                metadataContent.MetadataTables[0x20][0] as TableAssembly;
-                            var ve = assembly1.Version;
-                            AssemblyInfoVersion = string.Format("{0}.{1}.{2}.{3}", ve[0], ve[1], ve[2], ve[3]);
+                            TableAssembly assembly =
+                                metadataContent.MetadataTables[TableBase.Assembly][0] as TableAssembly;
+                            var version = assembly.Version;
+                            AssemblyInfoVersion = string.Format("{0}.{1}.{2}.{3}", version[0], version[1], version[2], version[3]);
                         }
 
-                        if (metadataContent.MetadataTables.ContainsKey(0x23))
+                        if (metadataContent.MetadataTables.ContainsKey(TableBase.AssemblyRef))
                         {
-                            foreach (TableAssemblyRef tableAssemblyRef in metadataContent.MetadataTables[0x23])
+                            foreach (TableAssemblyRef tableAssemblyRef in metadataContent.MetadataTables[TableBase.AssemblyRef])
                             {
                                 if (!ImportTableNames.ContainsKey(tableAssemblyRef.Name))
                                 {
-                                    string v2 = string.Format("{0}.{1}.{2}.{3}", tableAssemblyRef.Version[0],
+                                    string version = string.Format("{0}.{1}.{2}.{3}", tableAssemblyRef.Version[0],
                                         tableAssemblyRef.Version[1], tableAssemblyRef.Version[2], tableAssemblyRef.Version[3]);
 
                                     ImportTableNames.Add(tableAssemblyRef.Name, new ImportTableRef()
                                     {
                                         Name = tableAssemblyRef.Name,
-                                        Version = v2,
+                                        Version = version,
                                         MustBeVersion = false,
                                     });
                                 }
@@ -426,10 +423,10 @@ namespace MDepends
         {
             for (int i = 0; i < NumberOfSections; i++)
             {
-                if ((rva >= SVirtualAddress[i]) &&
-                    (rva < SVirtualAddress[i] + SSizeOfRawData[i]))
+                if ((rva >= SectionVirtualAddress[i]) &&
+                    (rva < SectionVirtualAddress[i] + SectionSizeOfRawData[i]))
                 {
-                    return SPointerToRawData[i] + (rva - SVirtualAddress[i]);
+                    return SectionPointerToRawData[i] + (rva - SectionVirtualAddress[i]);
                 }
             }
 

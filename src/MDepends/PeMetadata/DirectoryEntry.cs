@@ -52,7 +52,7 @@ namespace MDepends.PeMetadata
         /// <summary>
         ///     Offset of the data entry from the start of the resources.
         /// </summary>
-        public uint DataIx
+        public uint DataEntryOffset
         {
             get { return _offsetToData; }
         }

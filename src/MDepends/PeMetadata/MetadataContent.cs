@@ -24,13 +24,13 @@ namespace MDepends.PeMetadata
         {
             long StreamBeginPos = fr.Position;
 
-            uint SIGN = (uint)br.ReadUInt32();
-            if (SIGN != 0x424A5342)
+            uint signature = br.ReadUInt32();
+            if (signature != 0x424A5342)
                 return; //Signature
 
-            short wMajorVersion = (short)br.ReadInt16();//1
-            short wMinorVersion = (short)br.ReadInt16();//1
-            int reserve = (int)br.ReadInt32();//reserved, 0x00000000
+            br.ReadInt16();//MajorVersion, 1
+            br.ReadInt16();//MinorVersion, 1
+            br.ReadInt32();//reserved, 0x00000000
             int wVersionStringLength = br.ReadInt32();
 
             string strVersion = "";
@@ -42,18 +42,18 @@ namespace MDepends.PeMetadata
             }
             CLRversion = strVersion;
 
-            short dwFlags = (short)br.ReadInt16();//Meta data flags（padding）
-            short wStreamNum = (short)br.ReadInt16();
+            br.ReadInt16();//Meta data flags（padding）
+            short wStreamNum = br.ReadInt16();
 
             while(wStreamNum-- > 0)
             {
-                int iData = br.ReadInt32();
+                int offset = br.ReadInt32();
                 int dwSize = br.ReadInt32();
                 var Name = GetName(br);
                 Streams.Add(Name,new MetadataStream()
                 {
                     Name = Name,
-                    Offset = StreamBeginPos + iData,
+                    Offset = StreamBeginPos + offset,
                     Size = dwSize
                 });
             }//Streams filled --------------
@@ -68,8 +68,8 @@ namespace MDepends.PeMetadata
             if (!Streams.ContainsKey("#~"))
                 return;
 
-            MetadataStream mss = Streams["#~"];
-            fr.Position = mss.Offset;
+            MetadataStream tablesStream = Streams["#~"];
+            fr.Position = tablesStream.Offset;
             br.ReadInt32();//Reserved
             br.ReadByte();//MajorVersion
             br.ReadByte();//MinorVersion
@@ -77,24 +77,24 @@ namespace MDepends.PeMetadata
             br.ReadByte();//Reserved, const 1
 
             ulong dwVector = br.ReadUInt64();//dwVector
-            ulong dwSorted = br.ReadUInt64();//dwSorted
+            br.ReadUInt64();//dwSorted
 
     
-            ulong tt = 1;
-            int o = 0;
+            ulong tableBit = 1;
+            int table = 0;
             MetadataTableCounts = new Dictionary<int, long>();
-            while (tt != 0)
+            while (tableBit != 0)
             {
-                if ((dwVector & tt) != 0)
-                    MetadataTableCounts[o] = br.ReadInt32();
-                tt = tt << 1;
-                o++;
+                if ((dwVector & tableBit) != 0)
+                    MetadataTableCounts[table] = br.ReadInt32();
+                tableBit = tableBit << 1;
+                table++;
             }
 
             TableBase.HeapSizeMask = HeapSizes;
 
             MetadataTables = new Dictionary<int, List<TableBase>>();
-            List<int> uknowns = new List<int>();
+            List<int> unknowns = new List<int>();
             for (int i=0;i<64;i++)
             {
                 if (MetadataTableCounts.ContainsKey(i))
@@ -349,8 +349,8 @@ namespace MDepends.PeMetadata
 
                             default:
                                 {
-                                    if (!uknowns.Contains(i))
-                                        uknowns.Add(i);
+                                    if (!unknowns.Contains(i))
+                                        unknowns.Add(i);
                                 }
                                 break;
                         }

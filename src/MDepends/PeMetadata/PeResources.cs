@@ -23,19 +23,18 @@ namespace MDepends.PeMetadata
 
         public byte[] GetResource(int id, int subId, int langId)
         {
-            List<string> names = new List<string>();
-            foreach (var subDirectorie in RootDirectory.SubDirectories)
+            foreach (var typeDirectory in RootDirectory.SubDirectories)
             {
-                if (subDirectorie.Id == id)
+                if (typeDirectory.Id == id)
                 {
-                    foreach (var subDirectorie2 in subDirectorie.SubDirectories)
+                    foreach (var nameDirectory in typeDirectory.SubDirectories)
                     {
-                        if (subDirectorie2.Id == subId)
+                        if (nameDirectory.Id == subId)
                         {
-                            foreach (var sub3 in subDirectorie2.Resources)
+                            foreach (var resource in nameDirectory.Resources)
                             {
-                                if (langId == 0 || sub3.NameId == langId)
-                                    return sub3.Content;
+                                if (langId == 0 || resource.NameId == langId)
+                                    return resource.Content;
                             }
                         }
                     }
@@ -52,12 +51,12 @@ namespace MDepends.PeMetadata
             List<DirectoryEntry> resources = new List<DirectoryEntry>();
             System.Diagnostics.Debug.WriteLine("{0}={1:X}  --", name, fs.Position);
             int Characteristics = br.ReadInt32();
-            int DateTime = br.ReadInt32();
+            int TimeDateStamp = br.ReadInt32();
             short MajorVersion = br.ReadInt16();
             short MinorVersion = br.ReadInt16();
             System.Diagnostics.Debug.WriteLine("  Ch={0}  DT={1}  V={2}:{3}",
                 Characteristics.ToString("X"),
-                DateTime,
+                TimeDateStamp,
                 MajorVersion,
                 MinorVersion);
             short NumberOfNamedEntries = br.ReadInt16();
@@ -77,9 +76,9 @@ namespace MDepends.PeMetadata
                 {
                     fs.Position = _resourceStart + de.NameOffset;
                     int len = br.ReadInt16();
-                    byte[] ba = br.ReadBytes(len * 2);
+                    byte[] nameBytes = br.ReadBytes(len * 2);
 
-                    de.Name = Encoding.Unicode.GetString(ba);
+                    de.Name = Encoding.Unicode.GetString(nameBytes);
                 }
                 else
                 {
@@ -88,18 +87,18 @@ namespace MDepends.PeMetadata
 
                 if (de.IsDirectory)
                 {
-                    fs.Position = _resourceStart + (long)de.DirectoryOffset;
+                    fs.Position = _resourceStart + de.DirectoryOffset;
                     subDirectories.Add(UnpackDirectory((int)de.NameId, de.Name, fs, br, readFileAndFlags));
                 }
                 else
                 {
-                    fs.Position = _resourceStart + de.DataIx;
-                    uint RVAda = br.ReadUInt32();
-                    uint RVAlen = br.ReadUInt32();
+                    fs.Position = _resourceStart + de.DataEntryOffset;
+                    uint DataRVA = br.ReadUInt32();
+                    uint Size = br.ReadUInt32();
                     de.CodePage = br.ReadInt32();
                     br.ReadUInt32();
-                    fs.Position = readFileAndFlags.ConvertRVA(RVAda);
-                    de.Content = br.ReadBytes((int)RVAlen);
+                    fs.Position = readFileAndFlags.ConvertRVA(DataRVA);
+                    de.Content = br.ReadBytes((int)Size);
                     resources.Add(de);
                 }
             }
@@ -108,7 +107,7 @@ namespace MDepends.PeMetadata
 
 
 
-            return new Directory(id, name, Characteristics, DateTime, MajorVersion, MinorVersion, subDirectories, resources);
+            return new Directory(id, name, Characteristics, TimeDateStamp, MajorVersion, MinorVersion, subDirectories, resources);
         }
 
     }//PeResources
