@@ -62,11 +62,11 @@ namespace VideoOS.MIPSDK.TrayManager.UI
                 _watchString = value;
                 string newData = richTextBox.Text;
                 richTextBox.Text = "";
-                bool doFound = AppendText(newData);
+                bool found = AppendText(newData);
                 SendMessage(richTextBox.Handle, WM_VSCROLL, (IntPtr)SB_BOTTOM, IntPtr.Zero);
                 if (WatchFoundEvent != null)
                 {
-                    WatchFoundEvent(_tabIndex, doFound);
+                    WatchFoundEvent(_tabIndex, found);
                 }
             }
         }
@@ -156,8 +156,8 @@ namespace VideoOS.MIPSDK.TrayManager.UI
 
         private string Today()
         {
-            DateTime aDataTimetest9 = DateTime.Now; aDataTimetest9 = aDataTimetest9.Date;
-            return aDataTimetest9.Year + TwoDig(aDataTimetest9.Month) + TwoDig(aDataTimetest9.Day);
+            DateTime today = DateTime.Today;
+            return today.Year + TwoDig(today.Month) + TwoDig(today.Day);
         }
         
         private string TwoDig(int n)
@@ -247,13 +247,13 @@ namespace VideoOS.MIPSDK.TrayManager.UI
         private bool MoreData(object logFetch, string newData)
         {
             //NOTE: This function is run on another thread then UI.
-            BeginInvoke(new MoreDataEvent(MoreData2), new object[] { logFetch, newData });
+            BeginInvoke(new MoreDataEvent(ShowMoreData), new object[] { logFetch, newData });
             return true;
         }
 
         private delegate bool MoreDataEvent(object logFetch, string newData);
 
-        private bool MoreData2(object logFetch, string newData)
+        private bool ShowMoreData(object logFetch, string newData)
         {
             try
             {
@@ -267,7 +267,7 @@ namespace VideoOS.MIPSDK.TrayManager.UI
                     richTextBox.Text = richTextBox.Text.Remove(0, (int)(currentLength - maxChars));
                 }
 
-                bool doFound = AppendText(newData);
+                bool found = AppendText(newData);
 
                 //last line?
                 if (!richTextBox.Text.EndsWith("\r\n"))
@@ -275,7 +275,7 @@ namespace VideoOS.MIPSDK.TrayManager.UI
                 SendMessage(richTextBox.Handle, WM_VSCROLL, (IntPtr)SB_BOTTOM, IntPtr.Zero);
                 if (WatchFoundEvent != null)
                 {
-                    WatchFoundEvent(_tabIndex, doFound);
+                    WatchFoundEvent(_tabIndex, found);
                 }
                 
             }
@@ -299,19 +299,19 @@ namespace VideoOS.MIPSDK.TrayManager.UI
 
                 while (ix < newData.Length)
                 {
-                    int aTestPosition = newData.IndexOf(WatchString, ix, StringComparison.InvariantCultureIgnoreCase);
-                    if (aTestPosition >= ix)
+                    int position = newData.IndexOf(WatchString, ix, StringComparison.InvariantCultureIgnoreCase);
+                    if (position >= ix)
                     {
                         found = true;
 
                         richTextBox.SelectionBackColor = Color.Snow;
-                        richTextBox.AppendText(newData.Substring(ix, aTestPosition - ix));
+                        richTextBox.AppendText(newData.Substring(ix, position - ix));
 
                         richTextBox.SelectionBackColor = Color.Yellow;
-                        richTextBox.AppendText(newData.Substring(aTestPosition, WatchString.Length));//use if ignorecase choice
+                        richTextBox.AppendText(newData.Substring(position, WatchString.Length));//use if ignorecase choice
 
                         richTextBox.SelectionBackColor = Color.Snow;
-                        ix = aTestPosition + WatchString.Length;
+                        ix = position + WatchString.Length;
                     }
                     else
                     {
