@@ -90,7 +90,7 @@ namespace DriverFrameworkTestTool
 
                 if (device.OutputSupport != null)
                 {
-                    node.Attributes.Add(CreateAttribute(Constants.Keys.SuportSetState, device.OutputSupport.SupportSetState.ToString()));
+                    node.Attributes.Add(CreateAttribute(Constants.Keys.SupportSetState, device.OutputSupport.SupportSetState.ToString()));
                     node.Attributes.Add(CreateAttribute(Constants.Keys.SupportTrigger, device.OutputSupport.SupportTrigger.ToString()));
                 }
 

@@ -10,7 +10,7 @@ namespace DriverFrameworkTestTool
     internal class SettingsParser
     {
         // Settings provided by GetInitializationData that must not be defined (already present attributes in driver definition) in order to pass test
-        private static HashSet<string> BuildInSettings = new HashSet<string>()
+        private static HashSet<string> BuiltInSettings = new HashSet<string>()
         {
             "FirmwareUpgradeSupported",
             "MIPResolution",
@@ -100,7 +100,7 @@ namespace DriverFrameworkTestTool
             foreach (var setting in dict)
             {
                 var defOfSetting = allSettings.Where(s => s.Key == setting.Key);
-                if (BuildInSettings.Contains(setting.Key))
+                if (BuiltInSettings.Contains(setting.Key))
                 {
                     if (defOfSetting != null && defOfSetting.Count() > 0)
                     {
@@ -134,16 +134,16 @@ namespace DriverFrameworkTestTool
         // each Validate method checks if there's proper data in definition and tries to parse value being tested
         public static bool ValidateIntSettingValue(SettingVariant setting, string stringValue, out string errMessage)
         {
-            int transFormed = 0;
+            int parsed = 0;
             errMessage = "";
-            if (!int.TryParse(stringValue, out transFormed))
+            if (!int.TryParse(stringValue, out parsed))
             {
                 errMessage = String.Format("Value [{0}] is not int", stringValue);
                 return false;
             }
-            else if(transFormed < setting.IntMinValue || transFormed > setting.IntMaxValue)
+            else if(parsed < setting.IntMinValue || parsed > setting.IntMaxValue)
             {
-                errMessage = String.Format("Int value [{0}] is out of range [Min: {1}, Max{2}]", transFormed, setting.IntMinValue, setting.IntMaxValue);
+                errMessage = String.Format("Int value [{0}] is out of range [Min: {1}, Max{2}]", parsed, setting.IntMinValue, setting.IntMaxValue);
                 return false;
             }
 
@@ -151,22 +151,22 @@ namespace DriverFrameworkTestTool
         }
         public static bool ValidateDoubleSettingValue(SettingVariant setting, string stringValue, out string errMessage)
         {
-            double transFormed = 0;
+            double parsed = 0;
             errMessage = "";
-            if (!double.TryParse(stringValue, out transFormed))
+            if (!double.TryParse(stringValue, out parsed))
             {
                 errMessage = String.Format("Value [{0}] is not double", stringValue);
                 return false;
             }
-            else if (transFormed < setting.DoubleMinValue || transFormed > setting.DoubleMaxValue)
+            else if (parsed < setting.DoubleMinValue || parsed > setting.DoubleMaxValue)
             {
-                errMessage = String.Format("Double value [{0}] is out of range [Min: {1}, Max{2}]", transFormed, setting.DoubleMinValue, setting.DoubleMaxValue);
+                errMessage = String.Format("Double value [{0}] is out of range [Min: {1}, Max{2}]", parsed, setting.DoubleMinValue, setting.DoubleMaxValue);
                 return false;
             }
 
             return true;
         }
-        public static bool ValdateEnumSettingValue(SettingVariant setting, string stringValue, out string errMessage)
+        public static bool ValidateEnumSettingValue(SettingVariant setting, string stringValue, out string errMessage)
         {
             errMessage = "";
             if(!setting.EnumOptions.Any(s=> s.DisplayName == stringValue))
@@ -180,7 +180,7 @@ namespace DriverFrameworkTestTool
         public static bool ValidateBoolSettingValue(SettingVariant setting, string stringValue, out string errMessage)
         {
             errMessage = "";
-            if(!bool.TryParse(stringValue, out bool transFormed))
+            if(!bool.TryParse(stringValue, out _))
             {
                 errMessage = String.Format("Value [{0}] is not boolean", stringValue);
                 return false;
@@ -197,7 +197,7 @@ namespace DriverFrameworkTestTool
             switch (setting.Definition.FieldType)
             {
                 case SettingVariant.DataType.Enum:
-                    validationResult = ValdateEnumSettingValue(setting.Definition, setting.InitialValue, out errMessage);
+                    validationResult = ValidateEnumSettingValue(setting.Definition, setting.InitialValue, out errMessage);
                     break;
                 case SettingVariant.DataType.Bool:
                     validationResult = ValidateBoolSettingValue(setting.Definition, setting.InitialValue, out errMessage);

@@ -182,7 +182,7 @@ namespace DriverFrameworkTestTool.Constants
 
         #endregion
         #region RelayOutputKeys
-        public static readonly string SuportSetState = "SupportSetState";
+        public static readonly string SupportSetState = "SupportSetState";
         public static readonly string SupportTrigger = "SupportTrigger";
         #endregion
     }
