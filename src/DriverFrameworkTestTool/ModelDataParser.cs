@@ -55,36 +55,36 @@ namespace DriverFrameworkTestTool
                     int nr = 1;
                     foreach (var stream in device.Streams)
                     {
-                        TreeNode node2 = new TreeNode();
-                        node2.Title = new TitleData() { Key = Constants.Keys.Stream, SequenceNumber = nr++, DisplayName = stream.DisplayName };
+                        TreeNode streamNode = new TreeNode();
+                        streamNode.Title = new TitleData() { Key = Constants.Keys.Stream, SequenceNumber = nr++, DisplayName = stream.DisplayName };
 
-                        node2.Attributes.Add(CreateAttribute(Constants.Keys.ID, stream.ReferenceId));
-                        node2.Attributes.Add(CreateAttribute(Constants.Keys.RemotePlaybackSupport, stream.RemotePlaybackSupport.ToString()));
+                        streamNode.Attributes.Add(CreateAttribute(Constants.Keys.ID, stream.ReferenceId));
+                        streamNode.Attributes.Add(CreateAttribute(Constants.Keys.RemotePlaybackSupport, stream.RemotePlaybackSupport.ToString()));
 
                         if (stream.DefinedSettings != null && stream.DefinedSettings.Count > 0)
                         {
-                            node2.Children.Add(PopulateSettings(stream.DefinedSettings));
+                            streamNode.Children.Add(PopulateSettings(stream.DefinedSettings));
                         }
 
                         if (stream.MetadataSupport != null && stream.MetadataSupport.Count > 0)
                         {
-                            TreeNode node3 = new TreeNode();
-                            node3.Title = new TitleData() { Key = Constants.Keys.MetadataSupport, Appendix = stream.MetadataSupport.Count.ToString() };
+                            TreeNode metadataNode = new TreeNode();
+                            metadataNode.Title = new TitleData() { Key = Constants.Keys.MetadataSupport, Appendix = stream.MetadataSupport.Count.ToString() };
                             foreach (MetadataSupport m in stream.MetadataSupport)
                             {
-                                TreeNode node4 = new TreeNode();
-                                node4.Title = new TitleData() { Key = "MetadataType", DisplayName = m.DisplayName };
-                                node4.Attributes.Add(CreateAttribute(Constants.Keys.ValidTime, m.ValidTime.ToString()));
+                                TreeNode metadataTypeNode = new TreeNode();
+                                metadataTypeNode.Title = new TitleData() { Key = "MetadataType", DisplayName = m.DisplayName };
+                                metadataTypeNode.Attributes.Add(CreateAttribute(Constants.Keys.ValidTime, m.ValidTime.ToString()));
                                 if (m.DefinedSettings != null && m.DefinedSettings.Count > 0)
                                 {
-                                    node4.Children.Add(PopulateSettings(m.DefinedSettings));
+                                    metadataTypeNode.Children.Add(PopulateSettings(m.DefinedSettings));
                                 }
-                                node3.Children.Add(node4);
+                                metadataNode.Children.Add(metadataTypeNode);
                             }
-                            node2.Children.Add(node3);
+                            streamNode.Children.Add(metadataNode);
                         }
 
-                        root.Children.Add(node2);
+                        root.Children.Add(streamNode);
                     }
                 }
 
@@ -99,13 +99,13 @@ namespace DriverFrameworkTestTool
                     TreeNode root = new TreeNode();
                     root.Title = new TitleData() { Key = Constants.Keys.PTZ };
 
-                    TreeNode node2 = new TreeNode();
-                    node2.Title = new TitleData() { Key = Constants.Keys.General };
-                    node2.Attributes.Add(CreateAttribute(Constants.Keys.Center, device.PtzSupport.CenterSupport.ToString()));
-                    node2.Attributes.Add(CreateAttribute(Constants.Keys.Diagonal, device.PtzSupport.DiagonalSupport.ToString()));
-                    node2.Attributes.Add(CreateAttribute(Constants.Keys.Home, device.PtzSupport.HomeSupport.ToString()));
-                    node2.Attributes.Add(CreateAttribute(Constants.Keys.Rectangle, device.PtzSupport.RectangleSupport.ToString()));
-                    root.Children.Add(node2);
+                    TreeNode generalNode = new TreeNode();
+                    generalNode.Title = new TitleData() { Key = Constants.Keys.General };
+                    generalNode.Attributes.Add(CreateAttribute(Constants.Keys.Center, device.PtzSupport.CenterSupport.ToString()));
+                    generalNode.Attributes.Add(CreateAttribute(Constants.Keys.Diagonal, device.PtzSupport.DiagonalSupport.ToString()));
+                    generalNode.Attributes.Add(CreateAttribute(Constants.Keys.Home, device.PtzSupport.HomeSupport.ToString()));
+                    generalNode.Attributes.Add(CreateAttribute(Constants.Keys.Rectangle, device.PtzSupport.RectangleSupport.ToString()));
+                    root.Children.Add(generalNode);
 
                     if (device.PtzSupport.PanSupport != null)
                     {
