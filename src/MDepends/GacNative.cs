@@ -32,25 +32,19 @@ namespace MDepends
             }
             if ((hr == 0) && (assemblyCache != null))
             {
-#pragma warning disable CA1308 // Normalize strings to uppercase
-                var key1 = assemblyName + ", Version=" + fileVersion + ", processorArchitecture=" + processorArchitecture;
-                var key2 = assemblyName + ", Version=" + fileVersion + ", processorArchitecture=MSIL";
-                var key3 = assemblyName + ", processorArchitecture=" + processorArchitecture;
-                var key4 = assemblyName + ", processorArchitecture=MSIL";
-                var key5 = assemblyName;
+                List<string> keyList = new List<string>
+                {
+                    assemblyName + ", Version=" + fileVersion + ", processorArchitecture=" + processorArchitecture,
+                    assemblyName + ", Version=" + fileVersion + ", processorArchitecture=MSIL",
+                    assemblyName + ", processorArchitecture=" + processorArchitecture,
+                    assemblyName + ", processorArchitecture=MSIL",
+                    assemblyName
+                };
 
-                List<string> keyList = new List<string>();
-                keyList.Add(key1);
-                keyList.Add(key2);
-                keyList.Add(key3);
-                keyList.Add(key4);
-                keyList.Add(key5);
-#pragma warning restore CA1308 // Normalize strings to uppercase
-
-                foreach (var v in keyList)
+                foreach (var key in keyList)
                 {
                     assemblyInfo.currentAssemblyPath = new string('\0', assemblyInfo.cchBuf);
-                    hr = assemblyCache.QueryAssemblyInfo(1, v, ref assemblyInfo);
+                    hr = assemblyCache.QueryAssemblyInfo(1, key, ref assemblyInfo);
                     if (hr == 0)
                     {
                         path = assemblyInfo.currentAssemblyPath;
